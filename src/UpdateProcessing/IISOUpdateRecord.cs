@@ -2,6 +2,7 @@ namespace Intel.Overclocking.SDK.UpdateProcessing
 {
     using System;
     using System.Collections.Generic;
+    using IntelOverclockingSDK.Common;
     using IronCity.XtuApplication;
     /// <summary>
     /// ISO update record interface
@@ -123,5 +124,16 @@ namespace Intel.Overclocking.SDK.UpdateProcessing
         /// TvbTargetTemp2Set
         /// </summary>
         List<UInt32> TvbTargetTemp2Set { get; set; }
+    }
+
+    /// <summary>
+    /// Version 4+ ISO update record interface
+    /// </summary>
+    public interface IISOUpdateRecord4 : IISOUpdateRecord3
+    {
+        /// <summary>
+        /// IsoType
+        /// </summary>
+        Constants.IsoType IsoType { get; set; }
     }
 }
