@@ -54,7 +54,7 @@ namespace UpdateLibrary.Tests
             {
                 listener.Prefixes.Add(url);
                 listener.Start();
-                Task server = Task.Run(() =>
+                Task.Run(() =>
                 {
                     for (int request = 0; request < 2; request++)
                     {
@@ -76,7 +76,6 @@ namespace UpdateLibrary.Tests
                     Assert.True(UpdateStorageManager.Instance.DownloadLatestUpdateFile());
                     Assert.Equal(sameDate, File.ReadAllText(LocalUpdateFile));
                     Assert.Equal(0, UpdateStorageManager.Instance.DaysSinceLastUpdateCheck());
-                    server.Wait();
 
                     File.Delete(LocalUpdateFile);
                     applicationKey.SetValue("SoftwareUpdateUrl", "http://127.0.0.1:" + FreePort() + "/Update.xml");
