@@ -12,11 +12,6 @@ namespace UpdateLibrary.Tests
 
     public class UpdateStorageManagerTests : TemporaryDataFolder
     {
-        private static MemoryStream Stream(String manifest)
-        {
-            return new MemoryStream(Encoding.UTF8.GetBytes(manifest));
-        }
-
         private static Int32 FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -41,7 +36,7 @@ namespace UpdateLibrary.Tests
         [InlineData("<Root><UpgradePackage ProductName=\"P\" Date=\"2026-11-30\" /><UpgradePackage ProductName=\"P\" Date=\"2026-11-30\" /></Root>", 1)]
         public void ProcessUpdateFile_NeedsExactlyOneUpgradePackage(String manifest, Int32 year)
         {
-            Assert.Equal(year, new UpdateStorageManager().ProcessUpdateFile(Stream(manifest)).Year);
+            Assert.Equal(year, new UpdateStorageManager().ProcessUpdateFile(new MemoryStream(Encoding.UTF8.GetBytes(manifest))).Year);
         }
 
         [Fact]
