@@ -359,9 +359,8 @@ namespace Intel.Overclocking.SDK.UpdateProcessing
                 String value = attributeValue.Value;
                 DateTime dtRecordParsed;
 
-                // No culture is passed, so the date format accepted here follows the current
-                // culture, unlike the invariant parsing of the package date.
-                var parsed = DateTime.TryParse(value, out dtRecordParsed);
+                // Parsed with the invariant culture, like the package date.
+                var parsed = DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out dtRecordParsed);
                 if (!parsed)
                 {
                     return DateTime.Now;
@@ -569,9 +568,8 @@ namespace Intel.Overclocking.SDK.UpdateProcessing
                     }
 
                     var el = xelem.First();
-                // This catch covers the whole loop, so one record that throws (for example a
-                // non-numeric EntryVersion) drops it and every record after it, keeping those
-                // already added.
+                // This catch covers the whole loop, so one record that throws drops it and every
+                // record after it, keeping those already added.
                 try
                 {                   
                     // Enumerate the platform blocks contained in the PlatformUpdateInfo block
@@ -580,9 +578,10 @@ namespace Intel.Overclocking.SDK.UpdateProcessing
                             // Record matches our platform or XTU manifest version
                             if (platformBlock.Attribute("EntryVersion") != null)
                             {
-                                // int.Parse throws on a non-numeric EntryVersion; the catch below
-                                // ends parsing of the remaining records.
-                                int entryVersion = int.Parse(platformBlock.Attribute("EntryVersion").Value);
+                                // A non-numeric EntryVersion leaves 0, which the default case
+                                // logs and skips.
+                                int entryVersion;
+                                int.TryParse(platformBlock.Attribute("EntryVersion").Value, out entryVersion);
                                 bool hasKeyInfo = false;
 
                                 switch (entryVersion)
@@ -740,13 +739,13 @@ namespace Intel.Overclocking.SDK.UpdateProcessing
         /// <returns>True on success. False on failure.</returns>
         private bool UpdateRecordValuesVersion4(XElement platformBlock, ISOUpdateRecord4 updateRecord)
         {
-            // A missing attribute gives an empty string and Enum.Parse then throws, as does any
-            // unknown name; the exception ends the record loop in ParseUpdateRecords.
-            updateRecord.IsoType = (Constants.IsoType)Enum.Parse(typeof(Constants.IsoType), 
-                ParseString(
-                    platformBlock.Attribute("w")));
+            // A missing attribute gives an empty string, which fails like any unknown name and
+            // discards the record.
+            Constants.IsoType isoType;
+            bool parsed = Enum.TryParse(ParseString(platformBlock.Attribute("w")), out isoType);
+            updateRecord.IsoType = isoType;
 
-            return true;
+            return parsed;
         }
 
         /// <summary>
