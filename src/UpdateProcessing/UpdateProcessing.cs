@@ -463,7 +463,6 @@ namespace Intel.Overclocking.SDK.UpdateProcessing
         public DateTime GetUpdateTimestamp()
         {
 
-            DateTime updateFileDate = new DateTime();
             DateTime platformDate = new DateTime();
 
             string localUpdateFile = Path.Combine(FileSystemCommon.XtuDataDirectory, updateFilename);
